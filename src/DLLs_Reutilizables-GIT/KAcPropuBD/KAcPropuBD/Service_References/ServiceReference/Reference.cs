@@ -20,6 +20,7 @@ namespace KAcPropuBD.ServiceReference {
         object AS_DataRequest(string ProviderName, object[] Data);
         
         [System.ServiceModel.OperationContractAttribute(Action="http://kactus/IKAcPropuWCF/AS_GetProviderNames", ReplyAction="http://kactus/IKAcPropuWCF/AS_GetProviderNamesResponse")]
+        [System.ServiceModel.ServiceKnownTypeAttribute(typeof(object[]))]
         object AS_GetProviderNames();
         
         [System.ServiceModel.OperationContractAttribute(Action="http://kactus/IKAcPropuWCF/AS_GetParams", ReplyAction="http://kactus/IKAcPropuWCF/AS_GetParamsResponse")]

@@ -1,0 +1,50 @@
+using System;
+using System.Collections.Generic;
+using System.Runtime.Serialization;
+using System.ServiceModel;
+using System.ServiceModel.Description;
+
+namespace KactusDiscovery
+{
+    public class ServiceWrapper<T>
+    {
+        private ChannelFactory<T> g_fabrica;
+
+        // valueA: host:puerto del servidor, valueB: nombre del servicio
+        public ServiceWrapper(String valueA, String valueB)
+        {
+            g_fabrica = new ChannelFactory<T>(new NetTcpBinding(SecurityMode.None), new EndpointAddress("net.tcp://" + valueA + "/" + valueB));
+            TiposConocidos.Aplicar(g_fabrica.Endpoint.Contract);
+        }
+
+        public T Channel
+        {
+            get { return g_fabrica.CreateChannel(); }
+        }
+    }
+
+    // Entrega al serializador los [ServiceKnownType] de cada operacion (Mono no lo hace en las operaciones sincronas)
+    public class TiposConocidos : DataContractSerializerOperationBehavior
+    {
+        private IList<Type> g_tipos;
+
+        public TiposConocidos(OperationDescription p_operacion) : base(p_operacion)
+        {
+            g_tipos = p_operacion.KnownTypes;
+        }
+
+        public override XmlObjectSerializer CreateSerializer(Type type, string name, string ns, IList<Type> knownTypes)
+        {
+            return base.CreateSerializer(type, name, ns, g_tipos);
+        }
+
+        public static void Aplicar(ContractDescription p_contrato)
+        {
+            foreach (OperationDescription v_operacion in p_contrato.Operations)
+            {
+                v_operacion.Behaviors.Remove<DataContractSerializerOperationBehavior>();
+                v_operacion.Behaviors.Add(new TiposConocidos(v_operacion));
+            }
+        }
+    }
+}
