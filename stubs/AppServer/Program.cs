@@ -13,8 +13,8 @@ namespace AppServer
     [ServiceBehavior(InstanceContextMode = InstanceContextMode.PerSession, IncludeExceptionDetailInFaults = true)]
     public class AppServerWcf : IAppServerWcf
     {
-        public static string g_usuario;
-        public static string g_clave;
+        static string g_usuario;
+        static string g_clave;
         static Dictionary<string, List<object>> g_tablas = new Dictionary<string, List<object>>();
         static Dictionary<string, object> g_params = new Dictionary<string, object>();
         static List<object[]> g_procesos = new List<object[]>();

@@ -5,7 +5,6 @@ using System.IO;
 using System.Net;
 using System.Net.Sockets;
 using System.Threading;
-using KAcPropuBD;
 
 namespace KAcPropuBD.Tests
 {
@@ -15,7 +14,7 @@ namespace KAcPropuBD.Tests
         public const string Usuario = "ana";
         public const string Clave = "clave";
         public readonly int Puerto;
-        public readonly List<string> Lineas = new List<string>();
+        readonly List<string> g_lineas = new List<string>();
         Process g_proceso;
 
         public ServidorPrueba()
@@ -29,10 +28,10 @@ namespace KAcPropuBD.Tests
 
         public void Iniciar(string p_clave)
         {
-            lock (Lineas) { Lineas.Clear(); }
+            lock (g_lineas) { g_lineas.Clear(); }
             string v_exe = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "AppServer.exe");
             g_proceso = Process.Start(new ProcessStartInfo("mono", v_exe + " " + Puerto + " " + Usuario + " " + p_clave) { UseShellExecute = false, RedirectStandardOutput = true });
-            g_proceso.OutputDataReceived += (s, e) => { lock (Lineas) { if (e.Data != null) { Lineas.Add(e.Data); } } };
+            g_proceso.OutputDataReceived += (s, e) => { lock (g_lineas) { if (e.Data != null) { g_lineas.Add(e.Data); } } };
             g_proceso.BeginOutputReadLine();
             for (int i = 0; i < 200 && !Escribio("Escuchando"); i++)
             {
@@ -42,9 +41,9 @@ namespace KAcPropuBD.Tests
 
         public bool Escribio(string p_texto)
         {
-            lock (Lineas)
+            lock (g_lineas)
             {
-                return Lineas.Exists(l => l.Contains(p_texto));
+                return g_lineas.Exists(l => l.Contains(p_texto));
             }
         }
 
