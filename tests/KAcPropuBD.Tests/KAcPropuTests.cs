@@ -138,28 +138,33 @@ namespace KAcPropuBD.Tests
         }
     }
 
-    // InicializaServer: tras caerse la conexion vuelve a crear el canal, ingresa y repite la llamada
+    // InicializaServer: tras caerse la conexion vuelve a crear el canal, ingresa y repite la llamada;
+    // una escritura que vence el tiempo (Mono lo vence al caerse el servidor) no se repite
     public class ReconexionTests
     {
         object g_data_out;
         string g_txtError;
 
         [Fact]
-        public void TrasReiniciarElServidor_EjecutarSQLYAS_GetRecordsReingresan()
+        public void TrasReiniciarElServidor_AS_GetRecordsReingresaYLasEscriturasNoSeRepiten()
         {
             using (ServidorPrueba v_servidor = new ServidorPrueba())
             {
                 KAcPropu v_clienteA = v_servidor.Conectar();
                 KAcPropu v_clienteB = v_servidor.Conectar();
                 KAcPropu v_clienteC = v_servidor.Conectar();
+                KAcPropu v_clienteD = v_servidor.Conectar();
                 v_servidor.Dispose();
                 v_servidor.Iniciar(ServidorPrueba.Clave);
 
-                Assert.Equal(0, v_clienteA.EjecutarSQL(new object[] { "SELECT 1" }, out g_data_out, out g_txtError));
-                int v_recsOut;
+                Assert.Contains("ingrese nuevamente", Assert.Throws<COMException>(() => v_clienteA.EjecutarSQL(new object[] { "SELECT 1" }, out g_data_out, out g_txtError)).Message);
+                int v_recsOut, v_errores;
                 object v_params = DBNull.Value, v_owner = null;
+                Assert.Throws<COMException>(() => v_clienteD.AS_ApplyUpdates("dspEmpleados", new object[] { 1, "Ana" }, 0, out v_errores, ref v_owner));
                 Assert.Empty((object[])v_clienteB.AS_GetRecords("dspEmpleados", -1, out v_recsOut, 0, "", ref v_params, ref v_owner));
                 Assert.Throws<COMException>(() => v_clienteC.Generic(new object[] { "a" }, out g_data_out));
+                Assert.False(v_servidor.Escribio("EjecutarSQL"));
+                Assert.Equal(0, v_clienteA.EjecutarSQL(new object[] { "SELECT 1" }, out g_data_out, out g_txtError));
             }
         }
 

@@ -46,17 +46,11 @@ namespace KAcPropuBD
 
                 return (object)v_a;
             }
-            catch (System.TimeoutException)
+            catch (System.TimeoutException ex)
             {
                 InicializaServer();
 
-                object v_a = com.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData);
-                if (v_a == null)
-                {
-                    return DBNull.Value;
-                }
-
-                return (object)v_a;
+                throw new System.Runtime.InteropServices.COMException(ex.GetType().FullName + Message);
             }
             catch (Exception ex)
             {
@@ -510,19 +504,11 @@ namespace KAcPropuBD
 
                 return v_return;
             }
-            catch (System.TimeoutException)
+            catch (System.TimeoutException ex)
             {
                 InicializaServer();
 
-                Object[] v_DataIn = (object[])(pDataIN);
-
-                Object[] v_DataOut;
-
-                int v_return = com.EjecutarSQL(v_DataIn, out v_DataOut, out pStError);
-
-                pDataOUT = v_DataOut;
-
-                return v_return;
+                throw new System.Runtime.InteropServices.COMException(ex.GetType().FullName + "  " + Message);
             }
             catch (Exception ex)
             {
