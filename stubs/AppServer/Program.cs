@@ -27,7 +27,7 @@ namespace AppServer
             g_usuario = args[1];
             g_clave = args[2];
             ServiceHost v_host = new ServiceHost(typeof(AppServerWcf));
-            v_host.AddServiceEndpoint(typeof(IAppServerWcf), new NetTcpBinding(SecurityMode.None), "net.tcp://localhost:" + args[0] + "/KAcPropuWCF");
+            v_host.AddServiceEndpoint(typeof(IAppServerWcf), new NetTcpBinding(SecurityMode.Transport), "net.tcp://localhost:" + args[0] + "/KAcPropuWCF");
             TiposConocidos.Aplicar(v_host.Description.Endpoints[0].Contract);
             v_host.Open();
             Console.WriteLine("Escuchando en net.tcp://localhost:" + args[0] + "/KAcPropuWCF");

@@ -13,7 +13,7 @@ namespace KactusDiscovery
         // valueA: host:puerto del servidor, valueB: nombre del servicio
         public ServiceWrapper(String valueA, String valueB)
         {
-            g_fabrica = new ChannelFactory<T>(new NetTcpBinding(SecurityMode.None), new EndpointAddress("net.tcp://" + valueA + "/" + valueB));
+            g_fabrica = new ChannelFactory<T>(new NetTcpBinding(SecurityMode.Transport), new EndpointAddress("net.tcp://" + valueA + "/" + valueB));
             TiposConocidos.Aplicar(g_fabrica.Endpoint.Contract);
         }
 
