@@ -6,7 +6,7 @@ namespace KAcPropuBD
     [Guid("BCB011D2-53FA-41E1-BBFB-E767360965CE"), ComVisible(true)]
     public interface IKAcPropu
     {
-        void Set_Appserver(String valueA, String valueB);
+        void Set_Appserver(String pStServidor, String pStServicio);
         int ProgramLogin(Object p_data_in, out Object p_data_out, out string p_txtError);
         int Generic(Object pDataIN, out Object pDataOUT);
         DateTime BuscarFechaServidor();

@@ -13,8 +13,8 @@ namespace KAcPropuBD
         object g_data_in;
         object g_data_out;
         string g_Txterror;
-        string g_valueA;
-        string g_valueB;
+        string g_servidor;
+        string g_servicio;
 
         private string Message = "El tiempo de inactividad ha sido superado, por favor ingrese nuevamente";
 
@@ -252,7 +252,7 @@ namespace KAcPropuBD
 
         private void InicializaServer()
         {
-            Set_Appserver(g_valueA, g_valueB);
+            Set_Appserver(g_servidor, g_servicio);
 
             if (ProgramLogin(g_data_in, out g_data_out, out g_Txterror) == 1)
             {
@@ -260,11 +260,11 @@ namespace KAcPropuBD
             }
         }
 
-        public void Set_Appserver(String valueA, String valueB)
+        public void Set_Appserver(String pStServidor, String pStServicio)
         {
-            g_valueA = valueA;
-            g_valueB = valueB;
-            com = new ServiceWrapper<IAppServerWcf>(valueA, valueB).Channel;
+            g_servidor = pStServidor;
+            g_servicio = pStServicio;
+            com = new ServiceWrapper<IAppServerWcf>(pStServidor, pStServicio).Channel;
         }
 
         public int ProgramLogin(object p_data_in, out object p_data_out, out string p_txtError)

@@ -10,10 +10,10 @@ namespace KactusDiscovery
     {
         private ChannelFactory<T> g_fabrica;
 
-        // valueA: host:puerto del servidor, valueB: nombre del servicio
-        public ServiceWrapper(String valueA, String valueB)
+        // pStServidor: host:puerto del servidor, pStServicio: nombre del servicio
+        public ServiceWrapper(String pStServidor, String pStServicio)
         {
-            g_fabrica = new ChannelFactory<T>(new NetTcpBinding(SecurityMode.Transport), new EndpointAddress("net.tcp://" + valueA + "/" + valueB));
+            g_fabrica = new ChannelFactory<T>(new NetTcpBinding(SecurityMode.Transport), new EndpointAddress("net.tcp://" + pStServidor + "/" + pStServicio));
             TiposConocidos.Aplicar(g_fabrica.Endpoint.Contract);
         }
 
