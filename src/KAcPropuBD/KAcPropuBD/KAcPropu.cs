@@ -28,7 +28,7 @@ namespace KAcPropuBD
                     return DBNull.Value;
                 }
 
-                return (object)v_a;
+                return v_a;
             }
             catch (System.ServiceModel.FaultException ex)
             {
@@ -44,7 +44,7 @@ namespace KAcPropuBD
                     return DBNull.Value;
                 }
 
-                return (object)v_a;
+                return v_a;
             }
             catch (System.TimeoutException ex)
             {
@@ -423,9 +423,7 @@ namespace KAcPropuBD
             {
                 Object[] v_DataIn = (object[])(pDataIN);
 
-                int v_return = com.GenerarRMT(v_DataIn);
-
-                return v_return;
+                return com.GenerarRMT(v_DataIn);
             }
             catch (System.ServiceModel.FaultException ex)
             {
