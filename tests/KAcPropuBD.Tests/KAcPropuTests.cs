@@ -5,7 +5,7 @@ using Xunit;
 
 namespace KAcPropuBD.Tests
 {
-    // Un trabajo de KAcPropu por prueba, contra un mismo servidor sustituto
+    // Las llamadas de KAcPropu contra un mismo servidor sustituto
     public class KAcPropuTests : IClassFixture<ServidorPrueba>, IDisposable
     {
         ServidorPrueba g_servidor;
